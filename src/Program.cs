@@ -33,7 +33,7 @@ internal class Program
         
         /// Read in RLES and define images
         RLEResource rleFile = new(1, inputFile);
-        IImage image = Pfimage.FromStream(rleFile.ToDDS());
+        IImage image = Pfim.Pfim.FromStream(rleFile.ToDDS());
 
         /// Copy the pixel data into unmanaged memory for the bitmap
         IntPtr ip = Marshal.AllocHGlobal(image.DataLen);
