@@ -23,7 +23,7 @@ internal class Program
         {
             // FileMode.Open throws FileNotFoundException when the file is absent, which is the
             // only case reported below.
-            inputFile = new FileStream(args[0], FileMode.Open);
+            inputFile = new FileStream(args[0], FileMode.Open, FileAccess.Read);
         }
         catch (FileNotFoundException e)
         {
@@ -33,6 +33,7 @@ internal class Program
         
         /// Read in RLES and define images
         RLEResource rleFile = new(1, inputFile);
+        inputFile.Close();
         IImage image = Pfim.Pfim.FromStream(rleFile.ToDDS());
 
         /// Copy the pixel data into unmanaged memory for the bitmap
