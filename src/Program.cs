@@ -51,9 +51,7 @@ internal class Program
                 using (MemoryStream ms = new())
                 {
                     bCrossplatform.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                    byte[] b64 = ms.ToArray();
-                    string base64String = Convert.ToBase64String(b64);
-                    Console.WriteLine(base64String);
+                    Console.WriteLine(Convert.ToBase64String(ms.ToArray()));
                 }
             }
             else
